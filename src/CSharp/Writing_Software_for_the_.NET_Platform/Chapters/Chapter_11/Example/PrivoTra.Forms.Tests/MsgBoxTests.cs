@@ -22,9 +22,9 @@ namespace PrivoTra.Forms.Tests
     string seenDefaultButton;
 
     /// <summary>
-    /// Runs show, and clicks the button labelled answer on the box it opens.
+    /// Runs show, and clicks the button labelled button on the box it opens.
     /// </summary>
-    DialogResult answer(string answer, Func<DialogResult> show)
+    DialogResult answer(string button, Func<DialogResult> show)
     {
       using (Timer timer = new Timer())
       {
@@ -33,7 +33,7 @@ namespace PrivoTra.Forms.Tests
         {
           foreach (Form form in Application.OpenForms)
             foreach (Control control in form.Controls)
-              if (control is Button && control.Text == answer)
+              if (control is Button && control.Text == button)
               {
                 timer.Stop();
                 seenCaption = form.Text;
